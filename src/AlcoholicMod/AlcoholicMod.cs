@@ -440,7 +440,7 @@ namespace AlcoholicMod
                 if (page == 4)
                 { maxSelection = 6; }
 
-                if (e.Key == Keys.NumPad2)
+                if (e.Key == menuDown)
                 {
                     selection++;
                     if (selection > maxSelection)
@@ -448,7 +448,7 @@ namespace AlcoholicMod
                         selection = 0;
                     }
                 }
-                if (e.Key == Keys.NumPad8)
+                if (e.Key == menuUp)
                 {
                     selection--;
                     if (selection < 0)
@@ -456,7 +456,7 @@ namespace AlcoholicMod
                         selection = maxSelection;
                     }
                 }
-                if (e.Key == Keys.NumPad9)
+                if (e.Key == orderDrink)
                 {
                     if (page == 0)
                     {
@@ -703,7 +703,7 @@ namespace AlcoholicMod
                             selection = -1;
                             Wait(200);
                             selection = 6;
-                            Purchase(7);
+                            Purchase(5);
                             if (getLost)
                                 return;
                             drink = World.CreateObject(n, currentDrinkPosition);
@@ -966,7 +966,7 @@ namespace AlcoholicMod
                         }
                     }
                 }
-                if (e.Key == Keys.NumPad4)
+                if (e.Key == pageLeft)
                 {
                     selection = 0;
                     page--;
@@ -975,7 +975,7 @@ namespace AlcoholicMod
                         page = MAX_PAGE;
                     }
                 }
-                if (e.Key == Keys.NumPad6)
+                if (e.Key == pageRight)
                 {
                     selection = 0;
                     page++;
