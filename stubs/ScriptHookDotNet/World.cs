@@ -256,7 +256,7 @@ namespace GTA
     public enum BlipIcon { Building_Bar }
 
     [Flags]
-    public enum AnimationFlags { None = 0, Loop = 1, UpperBodyOnly = 2, SecondaryTask = 4 }
+    public enum AnimationFlags { Loop = 1, UpperBodyOnly = 2, SecondaryTask = 4 }
 }
 
 namespace GTA.Euphoria
