@@ -37,6 +37,7 @@ namespace AlcoholicMod.Tests
             }
             game = new GameLoop(folder);
             game.Load<AlcoholicMod>();
+            if (folder != null) { Directory.Delete(folder, true); }
         }
 
         void AtFirstBar(float heading = 181f)
