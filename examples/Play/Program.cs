@@ -56,26 +56,24 @@ namespace Play
                         character.Position = new Vector3(Number(words[1]), Number(words[2]), Number(words[3]));
                         character.Heading = Number(words[4]);
                     }
-                    game.Run(GameLoop.FrameTime);
-                    return true;
+                    break;
                 case "money":
                     game.Player.Money = int.Parse(words[1]);
-                    game.Run(GameLoop.FrameTime);
-                    return true;
+                    break;
                 case "health":
                     character.Health = int.Parse(words[1]);
-                    game.Run(GameLoop.FrameTime);
-                    return true;
+                    break;
                 case "drive":
                     game.Drive(Number(words[1]));
                     return true;
                 case "cop":
                     game.AddPed(new Vector3(Number(words[1]), Number(words[2]), Number(words[3])), Number(words[4]), PedType.Cop);
-                    game.Run(GameLoop.FrameTime);
-                    return true;
+                    break;
                 default:
                     return false;
             }
+            game.Run(GameLoop.FrameTime);           // the frame in which the mod sees the change
+            return true;
         }
 
         static Keys Key(string name)

@@ -127,7 +127,7 @@ namespace GTA
         internal PedAnimation(Ped ped) { this.ped = ped; }
 
         public bool isPlaying(string animationSet, string animationName) =>
-            ped.Task.animation == animationSet + "/" + animationName && GameLoop.Current.Time < ped.Task.animationEnd;
+            ped.Task.Playing && ped.Task.animation == animationSet + "/" + animationName;
     }
 
     public class PedTasks
@@ -138,6 +138,8 @@ namespace GTA
         internal int animationEnd;
 
         internal PedTasks(Ped ped) { this.ped = ped; }
+
+        internal bool Playing => animation != null && GameLoop.Current.Time < animationEnd;
 
         public Vector3? DriveTarget { get; private set; }
 
@@ -162,7 +164,7 @@ namespace GTA
         }
 
         public override string ToString() =>
-            (GameLoop.Current.Time < animationEnd && animation != null ? "animation " + animation + " " : "")
+            (Playing ? "animation " + animation + " " : "")
             + (DriveTarget != null ? "drive to " + DriveTarget + " at " + DriveSpeed : "");
     }
 
@@ -319,9 +321,10 @@ namespace GTA.Native
 
         static bool HasSpottedInFront(Ped watcher, Ped target)
         {
-            double heading = watcher.Heading * Math.PI / 180;
+            Vector3 ahead = watcher.GetOffsetPosition(new Vector3(0, 1, 0));
             float x = target.Position.X - watcher.Position.X, y = target.Position.Y - watcher.Position.Y;
-            return watcher.Position.DistanceTo(target.Position) <= SightRange && -Math.Sin(heading) * x + Math.Cos(heading) * y > 0;
+            return watcher.Position.DistanceTo(target.Position) <= SightRange
+                && (ahead.X - watcher.Position.X) * x + (ahead.Y - watcher.Position.Y) * y > 0;
         }
     }
 }

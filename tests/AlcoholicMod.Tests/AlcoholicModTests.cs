@@ -22,6 +22,8 @@ namespace AlcoholicMod.Tests
 
         Ped Character => game.Player.Character;
 
+        bool Sipping => Character.Animation.isPlaying("amb@bottle_idle", "drink_walk");
+
         string Selected => game.Drawn.Single(d => d.Color == Color.Gold).Text;
 
         bool Drawn(string text) => game.Drawn.Any(d => d.Text == text);
@@ -197,7 +199,7 @@ namespace AlcoholicMod.Tests
             game.Player.Money = 5;
             Order(0, 0);
             game.Press(Keys.E);
-            Assert.True(Character.Animation.isPlaying("amb@bottle_idle", "drink_walk"));
+            Assert.True(Sipping);
             Character.Position = FirstBar + new Vector3(0, 3, 0);
             game.Run(2000);
             Assert.Equal("Sips left in drink: 3 You will be drunk for: 5 Seconds", game.DisplayedText);
@@ -233,11 +235,11 @@ namespace AlcoholicMod.Tests
             Character.Position = FirstBar + new Vector3(0, 3, 0);
             game.Hold(Keys.Space);
             game.Run(1100);
-            Assert.False(Character.Animation.isPlaying("amb@bottle_idle", "drink_walk"));
+            Assert.False(Sipping);
             Assert.StartsWith("Sips left in drink: 3 ", game.DisplayedText);
             game.Release(Keys.Space);
             game.Run(GameLoop.FrameTime);
-            Assert.True(Character.Animation.isPlaying("amb@bottle_idle", "drink_walk"));
+            Assert.True(Sipping);
         }
 
         [Fact]
