@@ -215,6 +215,7 @@ namespace AlcoholicMod
 
         void clearMeterTimer_Tick(object sender, EventArgs e)
         {
+            clearMeterTimer.Stop();
             intoxication = 0;
             elapsedTimeTimer = null;
         }
@@ -1075,6 +1076,7 @@ namespace AlcoholicMod
 
         void startDrunkTimer_Tick(object sender, EventArgs e)
         {
+            if (elapsedTimeTimer != null) { elapsedTimeTimer.Stop(); }
             elapsedTimeTimer = new Timer();
             elapsedTimeTimer.Tick += new EventHandler(elapsedTimeTimer_Tick);
             elapsedTimeTimer.Interval = intoxication;
@@ -1099,6 +1101,7 @@ namespace AlcoholicMod
             if (Game.LocalPlayer.Character.isDead)
             {
                 intoxication = 0;
+                if (elapsedTimeTimer != null) { elapsedTimeTimer_Tick(sender, e); }
             }
 
             if (deleteCars)

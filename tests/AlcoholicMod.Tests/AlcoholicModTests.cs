@@ -183,7 +183,7 @@ namespace AlcoholicMod.Tests
         public void AtOrBelowTheIniThresholdTheMeterClearsAfter25SecondsWithoutStaggering()
         {
             Start("TIME_REQUIRED_TO_BE_DRUNK=30");
-            game.Player.Money = 5;
+            game.Player.Money = 10;
             Order(0, 0);
             int firstSip = game.Time + GameLoop.FrameTime;
             Assert.Equal(4, DrinkUp());
@@ -191,6 +191,14 @@ namespace AlcoholicMod.Tests
             Assert.Equal("Drunk Meter: 20 Seconds", game.DisplayedText);
             game.Run(200);
             Assert.Empty(game.Drawn);
+
+            // The next pint gets its own 25 seconds.
+            game.Run(10000);
+            Order(0, 0);
+            firstSip = game.Time + GameLoop.FrameTime;
+            DrinkUp();
+            game.Run(firstSip + 24000 - game.Time);
+            Assert.Equal("Drunk Meter: 20 Seconds", game.DisplayedText);
         }
 
         [Fact]
@@ -289,6 +297,29 @@ namespace AlcoholicMod.Tests
             game.Run(GameLoop.FrameTime);
             Assert.Empty(game.Drawn);
             Assert.Empty(Staggers(game.Time + 12000));
+
+            // Drunk, the player opens and closes the menu, then sobers up.
+            Start(null);
+            game.Press(Keys.Decimal);
+            game.Run(10100);
+            AtFirstBar();
+            game.Press(Keys.Enter);
+            game.Press(Keys.Enter);
+            game.Run(40000);
+            Assert.Empty(game.Drawn);
+
+            // Dying while drunk ends it: a pint below the threshold afterwards makes nobody stagger.
+            Start("TIME_REQUIRED_TO_BE_DRUNK=30");
+            game.Player.Money = 10;
+            Order(2, 0);
+            DrinkUp();
+            game.Run(10100);
+            Character.Health = 0;
+            game.Run(GameLoop.FrameTime);
+            Character.Health = 200;
+            Order(3, 0);                        // the menu is still at the shots' page: three on wraps to the pints
+            DrinkUp();
+            Assert.Empty(Staggers(game.Time + 40000));
         }
 
         [Fact]
