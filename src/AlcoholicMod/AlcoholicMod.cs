@@ -62,29 +62,29 @@ namespace AlcoholicMod
         
         // Drink Models
 
-        Model a = new Model("ec_pint_beer1");
-        Model b = new Model("ec_pint_stout1");
-        Model c = new Model("bm_beerbattle");
-        Model d = new Model("bm_beer_logger");
-        Model eDrink = new Model("ec_beer_stz");
-        Model f = new Model("ec_beer_blr");
-        Model g = new Model("bm_beer_am");
-        Model h = new Model("ec_beer_bar");
-        Model i = new Model("bm_beerbison");
-        Model j = new Model("bm_shotglass");
-        Model k = new Model("bm_whiskey1");
-        Model l = new Model("bm_shandyglass");
-        Model m = new Model("bm_straws");
-        Model n = new Model("bm_brandyglass");
-        Model o = new Model("bm_cocktailglass");
-        Model p = new Model("bm_tallglass");
-        Model q = new Model("bm_wineglass");
-        Model r = new Model("cj_coffee_cup");
-        Model s = new Model("cj_s_l_bot_sm");
-        Model t = new Model("amb_juice_bot");
-        Model u = new Model("cj_j_can7");
-        Model v = new Model("cj_j_can6");
-        Model w = new Model("bm_pintglass4");
+        Model beerPint = new Model("ec_pint_beer1");
+        Model stoutPint = new Model("ec_pint_stout1");
+        Model pisswasserBottle = new Model("bm_beerbattle");
+        Model loggerBottle = new Model("bm_beer_logger");
+        Model stronzoBottle = new Model("ec_beer_stz");
+        Model blarneysBottle = new Model("ec_beer_blr");
+        Model amBottle = new Model("bm_beer_am");
+        Model barrachoBottle = new Model("ec_beer_bar");
+        Model duscheGoldBottle = new Model("bm_beerbison");
+        Model shotGlass = new Model("bm_shotglass");
+        Model whiskeyGlass = new Model("bm_whiskey1");
+        Model shandyGlass = new Model("bm_shandyglass");
+        Model strawGlass = new Model("bm_straws");
+        Model brandyGlass = new Model("bm_brandyglass");
+        Model cocktailGlass = new Model("bm_cocktailglass");
+        Model tallGlass = new Model("bm_tallglass");
+        Model wineGlass = new Model("bm_wineglass");
+        Model coffeeCup = new Model("cj_coffee_cup");
+        Model colaBottle = new Model("cj_s_l_bot_sm");
+        Model juiceBottle = new Model("amb_juice_bot");
+        Model orangeJuiceCan = new Model("cj_j_can7");
+        Model lemonJuiceCan = new Model("cj_j_can6");
+        Model pintGlass = new Model("bm_pintglass4");
         Object drink = null;
 
         // Drink Meter Stuff
@@ -469,7 +469,7 @@ namespace AlcoholicMod
                             Purchase(5);
                             if (getLost)
                                 return;
-                            drink = World.CreateObject(a, currentDrinkPosition);
+                            drink = World.CreateObject(beerPint, currentDrinkPosition);
                             alcoholic = true;
                             beer = true;
                             liquorGlass = false;
@@ -485,7 +485,7 @@ namespace AlcoholicMod
                             Purchase(6);
                             if (getLost)
                                 return;
-                            drink = World.CreateObject(b, currentDrinkPosition);
+                            drink = World.CreateObject(stoutPint, currentDrinkPosition);
                             alcoholic = true;
                             beer = true;
                             liquorGlass = false;
@@ -504,7 +504,7 @@ namespace AlcoholicMod
                             Purchase(3);
                             if (getLost)
                                 return;
-                            drink = World.CreateObject(c, currentDrinkPosition);
+                            drink = World.CreateObject(pisswasserBottle, currentDrinkPosition);
                             alcoholic = true;
                             beer = true;
                             liquorGlass = false;
@@ -520,7 +520,7 @@ namespace AlcoholicMod
                             Purchase(3);
                             if (getLost)
                                 return;
-                            drink = World.CreateObject(d, currentDrinkPosition);
+                            drink = World.CreateObject(loggerBottle, currentDrinkPosition);
                             alcoholic = true;
                             beer = true;
                             liquorGlass = false;
@@ -536,7 +536,7 @@ namespace AlcoholicMod
                             Purchase(3);
                             if (getLost)
                                 return;
-                            drink = World.CreateObject(eDrink, currentDrinkPosition);
+                            drink = World.CreateObject(stronzoBottle, currentDrinkPosition);
                             alcoholic = true;
                             beer = true;
                             liquorGlass = false;
@@ -551,7 +551,7 @@ namespace AlcoholicMod
                             Purchase(3);
                             if (getLost)
                                 return;
-                            drink = World.CreateObject(f, currentDrinkPosition);
+                            drink = World.CreateObject(blarneysBottle, currentDrinkPosition);
                             alcoholic = true;
                             beer = true;
                             liquorGlass = false;
@@ -566,7 +566,7 @@ namespace AlcoholicMod
                             Purchase(3);
                             if (getLost)
                                 return;
-                            drink = World.CreateObject(g, currentDrinkPosition);
+                            drink = World.CreateObject(amBottle, currentDrinkPosition);
                             alcoholic = true;
                             beer = true;
                             liquorGlass = false;
@@ -581,7 +581,7 @@ namespace AlcoholicMod
                             Purchase(3);
                             if (getLost)
                                 return;
-                            drink = World.CreateObject(h, currentDrinkPosition);
+                            drink = World.CreateObject(barrachoBottle, currentDrinkPosition);
                             alcoholic = true;
                             beer = true;
                             liquorGlass = false;
@@ -596,7 +596,7 @@ namespace AlcoholicMod
                             Purchase(3);
                             if (getLost)
                                 return;
-                            drink = World.CreateObject(i, currentDrinkPosition);
+                            drink = World.CreateObject(duscheGoldBottle, currentDrinkPosition);
                             alcoholic = true;
                             beer = true;
                             liquorGlass = false;
@@ -615,7 +615,7 @@ namespace AlcoholicMod
                             Purchase(5);
                             if (getLost)
                                 return;
-                            drink = World.CreateObject(j, currentDrinkPosition);
+                            drink = World.CreateObject(shotGlass, currentDrinkPosition);
                             alcoholic = true;
                             liquorShot = true;
                             beer = false;
@@ -631,7 +631,7 @@ namespace AlcoholicMod
                             Purchase(5);
                             if (getLost)
                                 return;
-                            drink = World.CreateObject(j, currentDrinkPosition);
+                            drink = World.CreateObject(shotGlass, currentDrinkPosition);
                             alcoholic = true;
                             liquorShot = true;
                             beer = false;
@@ -647,7 +647,7 @@ namespace AlcoholicMod
                             Purchase(5);
                             if (getLost)
                                 return;
-                            drink = World.CreateObject(j, currentDrinkPosition);
+                            drink = World.CreateObject(shotGlass, currentDrinkPosition);
                             alcoholic = true;
                             liquorShot = true;
                             beer = false;
@@ -662,7 +662,7 @@ namespace AlcoholicMod
                             Purchase(5);
                             if (getLost)
                                 return;
-                            drink = World.CreateObject(k, currentDrinkPosition);
+                            drink = World.CreateObject(whiskeyGlass, currentDrinkPosition);
                             alcoholic = true;
                             liquorShot = false;
                             beer = false;
@@ -677,7 +677,7 @@ namespace AlcoholicMod
                             Purchase(5);
                             if (getLost)
                                 return;
-                            drink = World.CreateObject(l, currentDrinkPosition);
+                            drink = World.CreateObject(shandyGlass, currentDrinkPosition);
                             alcoholic = true;
                             liquorShot = false;
                             beer = false;
@@ -692,7 +692,7 @@ namespace AlcoholicMod
                             Purchase(5);
                             if (getLost)
                                 return;
-                            drink = World.CreateObject(m, currentDrinkPosition);
+                            drink = World.CreateObject(strawGlass, currentDrinkPosition);
                             alcoholic = true;
                             liquorShot = false;
                             beer = false;
@@ -707,7 +707,7 @@ namespace AlcoholicMod
                             Purchase(5);
                             if (getLost)
                                 return;
-                            drink = World.CreateObject(n, currentDrinkPosition);
+                            drink = World.CreateObject(brandyGlass, currentDrinkPosition);
                             alcoholic = true;
                             liquorShot = false;
                             beer = false;
@@ -725,7 +725,7 @@ namespace AlcoholicMod
                             Purchase(7);
                             if (getLost)
                                 return;
-                            drink = World.CreateObject(o, currentDrinkPosition);
+                            drink = World.CreateObject(cocktailGlass, currentDrinkPosition);
                             alcoholic = true;
                             liquorShot = false;
                             beer = false;
@@ -741,7 +741,7 @@ namespace AlcoholicMod
                             Purchase(7);
                             if (getLost)
                                 return;
-                            drink = World.CreateObject(o, currentDrinkPosition);
+                            drink = World.CreateObject(cocktailGlass, currentDrinkPosition);
                             alcoholic = true;
                             liquorShot = false;
                             beer = false;
@@ -757,7 +757,7 @@ namespace AlcoholicMod
                             Purchase(7);
                             if (getLost)
                                 return;
-                            drink = World.CreateObject(m, currentDrinkPosition);
+                            drink = World.CreateObject(strawGlass, currentDrinkPosition);
                             alcoholic = true;
                             liquorShot = false;
                             beer = false;
@@ -772,7 +772,7 @@ namespace AlcoholicMod
                             Purchase(8);
                             if (getLost)
                                 return;
-                            drink = World.CreateObject(p, currentDrinkPosition);
+                            drink = World.CreateObject(tallGlass, currentDrinkPosition);
                             alcoholic = true;
                             liquorShot = false;
                             beer = false;
@@ -787,7 +787,7 @@ namespace AlcoholicMod
                             Purchase(9);
                             if (getLost)
                                 return;
-                            drink = World.CreateObject(o, currentDrinkPosition);
+                            drink = World.CreateObject(cocktailGlass, currentDrinkPosition);
                             alcoholic = true;
                             liquorShot = false;
                             beer = false;
@@ -802,7 +802,7 @@ namespace AlcoholicMod
                             Purchase(10);
                             if (getLost)
                                 return;
-                            drink = World.CreateObject(p, currentDrinkPosition);
+                            drink = World.CreateObject(tallGlass, currentDrinkPosition);
                             alcoholic = true;
                             liquorShot = false;
                             beer = false;
@@ -817,7 +817,7 @@ namespace AlcoholicMod
                             Purchase(11);
                             if (getLost)
                                 return;
-                            drink = World.CreateObject(p, currentDrinkPosition);
+                            drink = World.CreateObject(tallGlass, currentDrinkPosition);
                             alcoholic = true;
                             liquorShot = false;
                             beer = false;
@@ -832,7 +832,7 @@ namespace AlcoholicMod
                             Purchase(10);
                             if (getLost)
                                 return;
-                            drink = World.CreateObject(p, currentDrinkPosition);
+                            drink = World.CreateObject(tallGlass, currentDrinkPosition);
                             alcoholic = true;
                             liquorShot = false;
                             beer = false;
@@ -847,7 +847,7 @@ namespace AlcoholicMod
                             Purchase(7);
                             if (getLost)
                                 return;
-                            drink = World.CreateObject(q, currentDrinkPosition);
+                            drink = World.CreateObject(wineGlass, currentDrinkPosition);
                             alcoholic = true;
                             liquorShot = false;
                             beer = false;
@@ -865,7 +865,7 @@ namespace AlcoholicMod
                             Purchase(1);
                             if (getLost)
                                 return;
-                            drink = World.CreateObject(r, currentDrinkPosition);
+                            drink = World.CreateObject(coffeeCup, currentDrinkPosition);
                             alcoholic = false;
                             liquorShot = false;
                             beer = false;
@@ -881,7 +881,7 @@ namespace AlcoholicMod
                             Purchase(2);
                             if (getLost)
                                 return;
-                            drink = World.CreateObject(s, currentDrinkPosition);
+                            drink = World.CreateObject(colaBottle, currentDrinkPosition);
                             alcoholic = false;
                             liquorShot = false;
                             beer = false;
@@ -897,7 +897,7 @@ namespace AlcoholicMod
                             Purchase(2);
                             if (getLost)
                                 return;
-                            drink = World.CreateObject(t, currentDrinkPosition);
+                            drink = World.CreateObject(juiceBottle, currentDrinkPosition);
                             drink.Rotation = new Vector3(0, -25, 0);
                             alcoholic = false;
                             liquorShot = false;
@@ -913,7 +913,7 @@ namespace AlcoholicMod
                             Purchase(1);
                             if (getLost)
                                 return;
-                            drink = World.CreateObject(u, currentDrinkPosition);
+                            drink = World.CreateObject(orangeJuiceCan, currentDrinkPosition);
                             alcoholic = false;
                             liquorShot = false;
                             beer = false;
@@ -928,7 +928,7 @@ namespace AlcoholicMod
                             Purchase(1);
                             if (getLost)
                                 return;
-                            drink = World.CreateObject(v, currentDrinkPosition);
+                            drink = World.CreateObject(lemonJuiceCan, currentDrinkPosition);
                             alcoholic = false;
                             liquorShot = false;
                             beer = false;
@@ -943,7 +943,7 @@ namespace AlcoholicMod
                             Purchase(1);
                             if (getLost)
                                 return;
-                            drink = World.CreateObject(r, currentDrinkPosition);
+                            drink = World.CreateObject(coffeeCup, currentDrinkPosition);
                             alcoholic = false;
                             liquorShot = false;
                             beer = false;
@@ -958,7 +958,7 @@ namespace AlcoholicMod
                             // Water is free, Bartender is Nice
                             if (getLost)
                                 return;
-                            drink = World.CreateObject(w, currentDrinkPosition);
+                            drink = World.CreateObject(pintGlass, currentDrinkPosition);
                             alcoholic = false;
                             liquorShot = false;
                             beer = false;
