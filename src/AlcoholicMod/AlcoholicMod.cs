@@ -48,8 +48,8 @@ namespace AlcoholicMod
 
         // Drunk Meter Stuff
 
-        int healthMeterX;                           // xPos on Screen of Drink Meter
-        int healthMeterY;                           // yPos on Screen of Drink Meter
+        int drunkMeterX;                            // xPos on Screen of Drink Meter
+        int drunkMeterY;                            // yPos on Screen of Drink Meter
 
         // Menu Controls Stuff
 
@@ -147,8 +147,8 @@ namespace AlcoholicMod
             pageRight = Settings.GetValueKey("PAGE_RIGHT", Keys.NumPad6);
             orderDrink = Settings.GetValueKey("ORDER_DRINK", Keys.NumPad9);
             drinkDrink = Settings.GetValueKey("DRINK", Keys.O);
-            healthMeterX = Settings.GetValueInteger("DRUNK_METER_X_POSITION_ON_SCREEN", 25);
-            healthMeterY = Settings.GetValueInteger("DRUNK_METER_Y_POSITION_ON_SCREEN", 50);
+            drunkMeterX = Settings.GetValueInteger("DRUNK_METER_X_POSITION_ON_SCREEN", 25);
+            drunkMeterY = Settings.GetValueInteger("DRUNK_METER_Y_POSITION_ON_SCREEN", 50);
             toggleMeterKey = Settings.GetValueKey("TOGGLE_DRUNK_METER", Keys.Delete);
 
             BindKey(barSpawnKey, true, false, false, SpawnToBar);
@@ -265,17 +265,15 @@ namespace AlcoholicMod
             if (intoxication > 0)
             {
                 int sizePerNum = 3;
-                int meterX = healthMeterX;
-                int meterY = healthMeterY;
                 int meterHeight = 25;
                 int maxMeterWidth = intoxication / 1000 * sizePerNum;
                 int currentMeterWidth = (elapsedTimeTimer != null) ? (intoxication - elapsedTimeTimer.ElapsedTime) / 1000 * sizePerNum : intoxication / 1000 * sizePerNum;
                 currentMeterWidth = (currentMeterWidth - 10 > 0) ? currentMeterWidth - 10 : 0;
-                RectangleF healthBar = new RectangleF(meterX, meterY, maxMeterWidth, meterHeight);
-                RectangleF health = new RectangleF(meterX + 5, meterY + 5, currentMeterWidth, meterHeight - 10);
-                e.Graphics.DrawRectangle(healthBar, Color.Black);
-                if (elapsedTimeTimer == null) { e.Graphics.DrawRectangle(health, Color.Red); }
-                else { e.Graphics.DrawRectangle(health, Color.LightGreen); }
+                RectangleF meterFrame = new RectangleF(drunkMeterX, drunkMeterY, maxMeterWidth, meterHeight);
+                RectangleF meterFill = new RectangleF(drunkMeterX + 5, drunkMeterY + 5, currentMeterWidth, meterHeight - 10);
+                e.Graphics.DrawRectangle(meterFrame, Color.Black);
+                if (elapsedTimeTimer == null) { e.Graphics.DrawRectangle(meterFill, Color.Red); }
+                else { e.Graphics.DrawRectangle(meterFill, Color.LightGreen); }
             }
             if (drinkMenuOn)
             {
